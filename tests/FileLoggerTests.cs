@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using Proxy.Interface.Log;
+using Xunit;
+
+namespace Proxy.Log.Tests
+{
+	public class FileLoggerTests
+	{
+		static void WriteEveryKind(IPrxLog log)
+		{
+			log.WriteInfo("info {0}", 1);
+			log.WriteWarning("warn {0}", 2);
+			log.WriteError("error {0}", 3);
+			log.WriteDebug("debug {0}", 4);
+			log.WriteException(new InvalidOperationException("outer", new ArgumentException("inner")));
+		}
+
+		static void AssertLogFile(string file, string name)
+		{
+			Assert.Matches("^" + Environment.MachineName + "-" + name + @"-\d{4}-\d\d-\d\d-\d\d-\d\d-\d\d(-1)?\.log$", Path.GetFileName(file));
+			string text = File.ReadAllText(file);
+			Assert.Contains("[HDR ] ---------- Starting Log for Process ID", text);
+			Assert.Contains("[HDR ] Computer Name = " + Environment.MachineName, text);
+			Assert.Contains("[INFO] info 1", text);
+			Assert.Contains("[WARN] warn 2", text);
+			Assert.Contains("[ERR ] error 3", text);
+			Assert.Contains("[DEBG] debug 4", text);
+			Assert.Contains("[EXCP] WriteEveryKind: Exception outer generated: System.InvalidOperationException", text);
+			Assert.Contains("[EXCP] WriteEveryKind: InnerException inner generated: System.ArgumentException", text);
+		}
+
+		[Fact]
+		public void InitializeFileLoggerWritesInTheRegistryFolder()
+		{
+			string dir = LogFolder.Use(() => Fresh.Run(() => WriteEveryKind(LogManager.InitializeFileLogger("Job1"))));
+			AssertLogFile(Assert.Single(Directory.GetFiles(dir)), "Job1");
+			Directory.Delete(dir, true);
+		}
+
+		[Fact]
+		public void InitializeFileLoggerInTempDirectoryNumbersATakenName()
+		{
+			string name = "Job2-" + Guid.NewGuid().ToString("N");
+			// Both loggers start in the same second, so the second one finds the name taken.
+			while (DateTime.Now.Millisecond > 500) { }
+			Fresh.Run(() =>
+			{
+				string same = (string)Fresh.Input;
+				WriteEveryKind(LogManager.InitializeFileLoggerInTempDirectory(same));
+				WriteEveryKind(LogManager.InitializeFileLoggerInTempDirectory(same));
+			}, name);
+			string[] files = Directory.GetFiles(Path.GetTempPath(), "*-" + name + "-*.log").OrderBy(f => f).ToArray();
+			Assert.Equal(2, files.Length);
+			Assert.EndsWith("-1.log", files[1]);
+			Assert.Equal(files[0], files[1].Replace("-1.log", ".log"));
+			foreach (string file in files)
+			{
+				AssertLogFile(file, name);
+				File.Delete(file);
+			}
+		}
+	}
+}
