@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Proxy.Interface.Log;
 using Xunit;
 
@@ -34,7 +33,7 @@ namespace Proxy.Log.Tests
 		{
 			LogManager.AddModule("ModA");
 			LogManager.AddModule("ModA");
-			Assert.Single(LogManager.Modules.Where(m => m == "ModA"));
+			Assert.Single(LogManager.Modules, m => m == "ModA");
 			Assert.False(LogManager.CheckModule("ModA"));
 
 			LogManager.EnableModule("ModB", true);

@@ -9,12 +9,12 @@ namespace Proxy.Log.Tests
 	{
 		readonly Recorder global = Global.Log;
 
-		static void AssertMessages(Recorder log, params string[] endings)
+		static void AssertMessages(Recorder log, params string[] messages)
 		{
-			Assert.Equal(endings.Length, log.Lines.Count);
-			for (int i = 0; i < endings.Length; i++)
+			Assert.Equal(messages.Length, log.Lines.Count);
+			for (int i = 0; i < messages.Length; i++)
 			{
-				Assert.EndsWith(endings[i], log.Lines[i]);
+				Assert.Contains(messages[i], log.Lines[i]);
 			}
 		}
 
@@ -29,10 +29,10 @@ namespace Proxy.Log.Tests
 			logger.WriteInfo("info");
 			logger.WriteDebug("debug");
 			logger.WriteException(new Exception("thrown"));
-			AssertMessages(global, "error 1", "warn 2", "thrown");
+			AssertMessages(global, "error 1", "warn 2", "Message: thrown");
 
 			logger.LoggerContext = new IntPtr(42);
-			Assert.Equal(new IntPtr(42), global.LoggerContext);
+			Assert.Equal(new IntPtr(42), LogManager.PrxLog.LoggerContext);
 		}
 
 		[Fact]

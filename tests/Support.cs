@@ -8,14 +8,14 @@ using Proxy.Log;
 namespace Proxy.Log.Tests
 {
 	/// <summary>
-	/// A caller's own logger that keeps each message as "level text".
+	/// A caller's own logger that keeps each message as "&lt;level code in hex&gt; text".
 	/// </summary>
 	class Recorder : IPrxLog
 	{
 		public readonly List<string> Lines = new List<string>();
 
 		public IntPtr LoggerContext { get; set; }
-		public void Handle(LogLevel level, string message) { Lines.Add(level + " " + message); }
+		public void Handle(LogLevel level, string message) { Lines.Add(string.Format("{0:X2} {1}", (int)level, message)); }
 		public void WriteError(string format, params object[] arguments) { Handle(LogLevel.Error, string.Format(format, arguments)); }
 		public void WriteError(string module, int threadId, string format, params object[] arguments) { WriteError(format, arguments); }
 		public void WriteWarning(string format, params object[] arguments) { Handle(LogLevel.Warning, string.Format(format, arguments)); }
@@ -30,15 +30,23 @@ namespace Proxy.Log.Tests
 	}
 
 	/// <summary>
-	/// The logger that LogManager holds for this test run, set once as a program sets it.
+	/// The logger that LogManager holds for this test run, set once as a program sets it: the debug
+	/// logger, the first in the process to load PrxLog.dll, handing each message to Log.
 	/// </summary>
 	static class Global
 	{
 		public static readonly Recorder Log = new Recorder();
 
+		/// <summary>
+		/// The file that the PrxLog.dll stand-in writes to.
+		/// </summary>
+		public static readonly string NativeOutput = Path.GetTempFileName();
+
 		static Global()
 		{
-			LogManager.InitializeFromIPrxLog(Log);
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(NativeOutput);
+			Environment.SetEnvironmentVariable("PRXLOG_FILE", NativeOutput);
+			LogManager.InitializeDebugLogger("ProxyLogTests", "TST", typeof(Global).Assembly, true, Log.Handle);
 		}
 	}
 
