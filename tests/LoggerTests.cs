@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Proxy.Interface.Log;
 using Proxy.Mono.Utility.PrxLog;
 using Xunit;
@@ -8,6 +9,9 @@ namespace Proxy.Log.Tests
 	public class LoggerTests
 	{
 		readonly Recorder global = Global.Log;
+
+		static readonly byte[] Twenty = Enumerable.Range(0, 20).Select(b => (byte)b).ToArray();
+		const string Sixteen = "[00] [01] [02] [03] [04] [05] [06] [07] [08] [09] [0a] [0b] [0c] [0d] [0e] [0f] ";
 
 		static void AssertMessages(Recorder log, params string[] messages)
 		{
@@ -67,6 +71,31 @@ namespace Proxy.Log.Tests
 				string.Format("Object[0x{0:x8}]::debug", owner.GetHashCode()),
 				"unknown[0x00000000]::error",
 				"Mine::warn");
+		}
+
+		[Fact]
+		public void LoggerDumpHexWritesSixteenBytesALine()
+		{
+			global.Lines.Clear();
+			LogManager.LogLevel = LogLevel.DebugDebug;
+			LogManager.DebugFlags = DBG.RPC;
+			Logger logger = new Logger("Job10");
+			logger.DumpHex(DBG.RPC, "twenty", Twenty);
+			logger.DumpHex(DBG.RPC, "rest", Twenty, 17);
+			logger.DumpHex(DBG.CERT, "unflagged", Twenty);
+			LogManager.LogLevel = LogLevel.DebugWarn;
+			logger.DumpHex(DBG.RPC, "below the level", Twenty);
+			Assert.Equal(new[] { "08 dump: twenty, size: 20", "08 " + Sixteen, "08 [10] [11] [12] [13] ", "08 dump: rest, size: 3", "08 [11] [12] [13] " }, global.Lines);
+		}
+
+		[Fact]
+		public void InstanceLoggerDumpHexWritesSixteenBytesALine()
+		{
+			Recorder log = new Recorder();
+			InstanceLogger instance = new InstanceLogger(log, "Mine::");
+			instance.DumpHex(0, "twenty", Twenty);
+			instance.DumpHex(0, "rest", Twenty, 17);
+			Assert.Equal(new[] { "08 Mine::dump: twenty, size: 20", "08 Mine::" + Sixteen, "08 Mine::[10] [11] [12] [13] ", "08 Mine::dump: rest, size: 3", "08 Mine::[11] [12] [13] " }, log.Lines);
 		}
 	}
 }

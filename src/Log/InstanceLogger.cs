@@ -72,6 +72,23 @@ namespace Proxy.Log
         }
         public void DumpHex( UInt64 flags, string dataSourceName, byte[] Data, int Offset = 0, int Count = -1 )
         {
+            // Count of -1 means the rest of Data from Offset; sixteen bytes go on each line.
+            if (Count == -1)
+                Count = Data.Length - Offset;
+
+            this.ModuleLogger.WriteDebug( Prefix + "dump: {0}, size: {1}", dataSourceName, Count );
+
+            for (int i = 0; i < Count; i += 16)
+            {
+                System.Text.StringBuilder sbLine = new System.Text.StringBuilder();
+
+                for (int d = 0; d < 16 && i + d < Count; d++)
+                {
+                    sbLine.AppendFormat( "[{0:x2}] ", Data[Offset + i + d] );
+                }
+
+                this.ModuleLogger.WriteDebug( Prefix + sbLine.ToString() );
+            }
         }
     }
 }

@@ -136,9 +136,9 @@ namespace Proxy.Mono.Utility.PrxLog
 				return;
 
 			int d, i;
-			// Count of -1 means all of Data from index 0, regardless of Offset.
+			// Count of -1 means the rest of Data from Offset.
 			if (Count == -1)
-				Count = Data.Length;
+				Count = Data.Length - Offset;
 
 			Proxy.Log.LogManager.PrxLog.WriteDebug(module, Thread.CurrentThread.ManagedThreadId, String.Format("dump: {0}, size: {1}", dataSourceName, Count));
 
