@@ -38,13 +38,13 @@ namespace Proxy.Log.Tests
 		public static readonly Recorder Log = new Recorder();
 
 		/// <summary>
-		/// The file that the PrxLog.dll stand-in writes to.
+		/// The file that the PrxLog.dll stand-in writes to, in the test output folder.
 		/// </summary>
-		public static readonly string NativeOutput = Path.GetTempFileName();
+		public static readonly string NativeOutput = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "prxlog-output.txt");
 
 		static Global()
 		{
-			AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(NativeOutput);
+			File.Delete(NativeOutput);
 			Environment.SetEnvironmentVariable("PRXLOG_FILE", NativeOutput);
 			LogManager.InitializeDebugLogger("ProxyLogTests", "TST", typeof(Global).Assembly, true, Log.Handle);
 		}
