@@ -7,6 +7,7 @@ namespace Proxy.Log.Tests
 {
 	public class DebugLogLoggerTests
 	{
+		// Touching Global makes its debug logger the process's first, and LogManager's, before each test.
 		readonly Recorder global = Global.Log;
 
 		[Fact]
