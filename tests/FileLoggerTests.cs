@@ -61,5 +61,21 @@ namespace Proxy.Log.Tests
 				File.Delete(file);
 			}
 		}
+
+		[Fact]
+		public void FileLoggerKeepsEachLineWholeWhenThreadsShareIt()
+		{
+			string name = "Job2-" + Guid.NewGuid().ToString("N");
+			Fresh.Run(() =>
+			{
+				IPrxLog log = LogManager.InitializeFileLoggerInTempDirectory((string)Fresh.Input);
+				System.Threading.Tasks.Parallel.For(0, 4000, i => log.WriteInfo("line {0} of four thousand", i));
+			}, name);
+			string file = Assert.Single(Directory.GetFiles(Path.GetTempPath(), "*-" + name + "-*.log"));
+			string[] lines = File.ReadAllLines(file).Where(l => !l.Contains("[HDR ]")).ToArray();
+			File.Delete(file);
+			Assert.Equal(4000, lines.Length);
+			Assert.All(lines, l => Assert.Matches(@"^\d\d~\d\d:\d\d:\d\d\.\d{3} \[ *\d+\] \[INFO\] line \d+ of four thousand$", l));
+		}
 	}
 }

@@ -71,6 +71,7 @@ namespace Proxy.Log
 			{
 				// The default value of the registry key is the path to the drareranet.dll.
 				string path = key.GetValue(null)?.ToString();
+				key.Close();
 				if (path != null && path.Length != 0)
 				{
 					// Remove the file name and concat the fileName passed to this method.

@@ -11,7 +11,7 @@ namespace Proxy.Log
 	/// </summary>
 	public class FileLogger : IPrxLog
 	{
-		private StreamWriter logWriter;
+		private TextWriter logWriter;
 		private string fileNameBase;
 
 		public FileLogger( string FileNameBase )
@@ -58,8 +58,6 @@ namespace Proxy.Log
 		// IPrxLog
 		public void WriteError(string format, params object[] arguments)
 		{
-			// These writers assume the file opened; if all ten attempts failed, logWriter is null
-			// and every write throws.
 			logWriter.WriteLine(LinePrefix() + " [ERR ] " + string.Format(format, arguments));
 		}
 
@@ -115,8 +113,8 @@ namespace Proxy.Log
 			// Ignore exceptions if directory already exists.
 			try { Directory.CreateDirectory(directory); } catch (Exception) { }
 
-			// Name is machine-base-date-time.log; a name already taken gets -1 up to -10 appended,
-			// and all ten failing leaves no writer.
+			// Name is machine-base-date-time.log; a name already taken gets -1 up to -9 appended,
+			// and the tenth failure goes to the caller.
 			logFilePath = string.Format("{0}\\{3}-{2}-{1:yyyy-MM-dd}-{1:HH-mm-ss}.log",
 				directory, now, fileNameBase, Environment.MachineName);
 			FileStream logFile = null;
@@ -131,6 +129,8 @@ namespace Proxy.Log
 				catch (IOException)
 				{
 					retryCount++;
+					if (retryCount == 10)
+						throw;
 					logFilePath = string.Format("{0}\\{3}-{2}-{1:yyyy-MM-dd}-{1:HH-mm-ss}-{4}.log",
 						directory, now, fileNameBase, Environment.MachineName, retryCount);
 				}
@@ -138,9 +138,9 @@ namespace Proxy.Log
 
 			if (logFile != null)
 			{
-				logWriter = new StreamWriter(logFile);
-				// AutoFlush keeps the file complete if the process stops without closing it.
-				logWriter.AutoFlush = true;
+				// AutoFlush keeps the file complete if the process stops without closing it; the
+				// synchronized wrapper keeps lines whole when several threads share this logger.
+				logWriter = TextWriter.Synchronized(new StreamWriter(logFile) { AutoFlush = true });
 			}
 			
 			if (logWriter != null)
@@ -173,11 +173,13 @@ namespace Proxy.Log
 					{
 						// If name LogFilePath is found, use its path (ignore if error)
 						object val = Key.GetValue("LogFilePath");
+						Key.Close();
 						if (val != null)
 						{
 							path = val.ToString();
 						}
 					}
+					HKLM.Close();
 				}
 			}
 			catch (Exception) { }
