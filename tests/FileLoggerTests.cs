@@ -34,15 +34,15 @@ namespace Proxy.Log.Tests
 		[Fact]
 		public void InitializeFileLoggerWritesInTheRegistryFolder()
 		{
-			string dir = LogFolder.Use(() => Fresh.Run(() => WriteEveryKind(LogManager.InitializeFileLogger("Job1"))));
-			AssertLogFile(Assert.Single(Directory.GetFiles(dir)), "Job1");
+			string dir = LogFolder.Use(() => Fresh.Run(() => WriteEveryKind(LogManager.InitializeFileLogger("Configured"))));
+			AssertLogFile(Assert.Single(Directory.GetFiles(dir)), "Configured");
 			Directory.Delete(dir, true);
 		}
 
 		[Fact]
 		public void InitializeFileLoggerInTempDirectoryNumbersATakenName()
 		{
-			string name = "Job2-" + Guid.NewGuid().ToString("N");
+			string name = "Temp-" + Guid.NewGuid().ToString("N");
 			// Both loggers start in the same second, so the second one finds the name taken.
 			while (DateTime.Now.Millisecond > 500) { }
 			Fresh.Run(() =>
@@ -65,7 +65,7 @@ namespace Proxy.Log.Tests
 		[Fact]
 		public void FileLoggerKeepsEachLineWholeWhenThreadsShareIt()
 		{
-			string name = "Job2-" + Guid.NewGuid().ToString("N");
+			string name = "Threads-" + Guid.NewGuid().ToString("N");
 			Fresh.Run(() =>
 			{
 				IPrxLog log = LogManager.InitializeFileLoggerInTempDirectory((string)Fresh.Input);

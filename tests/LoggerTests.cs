@@ -27,7 +27,7 @@ namespace Proxy.Log.Tests
 		{
 			global.Lines.Clear();
 			LogManager.LogLevel = LogLevel.DebugWarn;
-			Logger logger = new Logger("Job8");
+			Logger logger = new Logger("TestModule");
 			logger.WriteError("error {0}", 1);
 			logger.WriteWarning("warn {0}", 2);
 			logger.WriteInfo("info");
@@ -45,7 +45,7 @@ namespace Proxy.Log.Tests
 			global.Lines.Clear();
 			LogManager.LogLevel = LogLevel.DebugInfo;
 			LogManager.DebugFlags = DBG.RPC;
-			Logger logger = new Logger("Job8");
+			Logger logger = new Logger("TestModule");
 			logger.WriteDebug(DBG.RPC, "debug {0}", 1);
 			logger.WriteDebug(DBG.CERT, "debug {0}", 2);
 			logger.WriteInfo(DBG.RPC | DBG.CERT, "info {0}", 3);
@@ -79,7 +79,7 @@ namespace Proxy.Log.Tests
 			global.Lines.Clear();
 			LogManager.LogLevel = LogLevel.DebugDebug;
 			LogManager.DebugFlags = DBG.RPC;
-			Logger logger = new Logger("Job10");
+			Logger logger = new Logger("TestModule");
 			logger.DumpHex(DBG.RPC, "twenty", Twenty);
 			logger.DumpHex(DBG.RPC, "rest", Twenty, 17);
 			logger.DumpHex(DBG.CERT, "unflagged", Twenty);
